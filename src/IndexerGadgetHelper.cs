@@ -145,8 +145,7 @@ namespace IndexerGadgetHelper
             {
                 try
                 {
-                    int indexed = _Catalog.NumberOfItems();
-                    return indexed;
+                    return _Catalog.NumberOfItems();
                 }
                 catch (Exception e)
                 {
