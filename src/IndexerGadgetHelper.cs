@@ -49,7 +49,7 @@ namespace IndexerGadgetHelper
                     _Catalog = _SearchManager.GetCatalog("SystemIndex");
                     result = true;
                 }
-                catch(Exception e)
+                catch(Exception)
                 {
                 }
             }
@@ -87,7 +87,7 @@ namespace IndexerGadgetHelper
                     // queued for retry, e.g. 10 + 5 + 2 gives 17.
                     pending = toBeIndexed + toBeFiltered + retryQueue;
                 }
-                catch(Exception e)
+                catch(Exception)
                 {
                     // Dropping the catalog forces InitCatalog to build a fresh one, and -2 marks
                     // that one more attempt should be made below.
@@ -108,7 +108,7 @@ namespace IndexerGadgetHelper
                         _Catalog.NumberOfItemsToIndex(out toBeIndexed, out toBeFiltered, out retryQueue);
                         pending = toBeIndexed + toBeFiltered + retryQueue;
                     }
-                    catch(Exception e)
+                    catch(Exception)
                     {
                         _Catalog = null;
                     }
@@ -131,7 +131,7 @@ namespace IndexerGadgetHelper
                     if (status == _CatalogStatus.CATALOG_STATUS_PAUSED && reason == _CatalogPausedReason.CATALOG_PAUSED_REASON_USER_ACTIVE)
                         return true;
                 }
-                catch(Exception e)
+                catch(Exception)
                 {
                     _Catalog = null;
                 }
@@ -147,7 +147,7 @@ namespace IndexerGadgetHelper
                 {
                     return _Catalog.NumberOfItems();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     _Catalog = null;
                 }
@@ -170,7 +170,7 @@ namespace IndexerGadgetHelper
                     if (status == _CatalogStatus.CATALOG_STATUS_PAUSED && reason == _CatalogPausedReason.CATALOG_PAUSED_REASON_EXTERNAL)
                         return true;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     _Catalog = null;
                 }
